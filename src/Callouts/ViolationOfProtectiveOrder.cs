@@ -8,7 +8,6 @@ using Rage;
 using UnsafeCallouts.API;
 using System.Drawing;
 using LSPD_First_Response.Engine.Scripting.Entities;
-using UnsafeCallouts.DebugUtils;
 
 namespace UnsafeCallouts.Callouts
 {
@@ -292,7 +291,7 @@ namespace UnsafeCallouts.Callouts
 				&& whereabout == Whereabout.OnFoot && Rage.Game.IsKeyDown(Handler.InteractKey))
 			{
 
-				if (Handler.rnd.Next(3) == 3 && suspectCounter == 0)
+				if (Handler.rnd.Next(3) == 2 && suspectCounter == 0)
 				{
 					state = States.Pursuit;
 
@@ -420,7 +419,7 @@ namespace UnsafeCallouts.Callouts
 				&& Rage.Game.IsKeyDown(Handler.InteractKey)
 				&& whereabout == Whereabout.InCar)
 			{
-				if (Handler.rnd.Next(3) == 3 && suspectCounter == 0)
+				if (Handler.rnd.Next(3) == 2 && suspectCounter == 0)
 				{
 					state = States.Pursuit;
 
@@ -500,7 +499,7 @@ namespace UnsafeCallouts.Callouts
 
 								int chanceToFlee = Handler.rnd.Next(4);
 
-								if (chanceToFlee == 4)
+								if (chanceToFlee == 3)
 								{
 									SuspectBlip.Delete();
 
