@@ -82,29 +82,7 @@ namespace UnsafeCallouts.Callouts
                 TaskShoot.TASK_VEHICLE_SHOOT_AT_PED(Suspect, Game.LocalPlayer.Character, 5f);
                 Functions.PlayScannerAudioUsingPosition(Scanner.PlayAudio(Scanner.Crime.ShotsFired_Officer), Game.LocalPlayer.Character.Position);
             }
-            if (Suspect.IsCuffed)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectArrested));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (Suspect.IsDead)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectWasted));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (!Functions.IsPursuitStillRunning(Pursuit) || Game.IsKeyDown(Handler.EndCalloutKey))
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (Game.LocalPlayer.Character.IsDead)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
-                End();
-            }
+            CalloutEnding.EndAtCode4(this, Suspect, Pursuit);
         }
         public override void End()
         {

@@ -28,7 +28,6 @@ namespace UnsafeCallouts.Callouts
         }
         private States state;
         private int counter;
-        private bool pursuitCreated;
         public override bool OnBeforeCalloutDisplayed()
         {
             Spawnpoint = spawnpointList[Handler.rnd.Next(spawnpointList.Length)];
@@ -116,8 +115,7 @@ namespace UnsafeCallouts.Callouts
                             Pursuit = Functions.CreatePursuit();
                             Functions.AddPedToPursuit(Pursuit, Suspect);
                             Functions.SetPursuitIsActiveForPlayer(Pursuit, true);
-                            pursuitCreated = true;
-                            Functions.PlayScannerAudioUsingPosition(Scanner.PlayAudio(Scanner.Crime.ResistingArrest), Game.LocalPlayer.Character.Position);
+                                    Functions.PlayScannerAudioUsingPosition(Scanner.PlayAudio(Scanner.Crime.ResistingArrest), Game.LocalPlayer.Character.Position);
                         }
                         else
                         {
@@ -132,34 +130,12 @@ namespace UnsafeCallouts.Callouts
                         break;
                 }
             }
-            if (Suspect.IsCuffed)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectArrested));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (Suspect.IsDead)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectWasted));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (pursuitCreated && !Functions.IsPursuitStillRunning(Pursuit) || Game.IsKeyDown(Handler.EndCalloutKey))
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (Game.LocalPlayer.Character.IsDead)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
-                End();
-            }
+            CalloutEnding.EndAtCode4(this, Suspect, Pursuit);
         }
         public override void End()
         {
             base.End();
-            if (pursuitCreated && Functions.IsPursuitStillRunning(Pursuit)) { Functions.ForceEndPursuit(Pursuit); }
+            if (Pursuit != null && Functions.IsPursuitStillRunning(Pursuit)) { Functions.ForceEndPursuit(Pursuit); }
             if (Suspect.Exists()) { Suspect.Dismiss(); }
             if (SuspectBlip.Exists()) { SuspectBlip.Delete(); }
             if (CalloutArea.Exists()) { CalloutArea.Delete(); }

@@ -28,7 +28,6 @@ namespace UnsafeCallouts.Callouts
             OnScene
         }
         private States state;
-        private bool pursuitCreated;
         public override bool OnBeforeCalloutDisplayed()
         {
             Spawnpoint = spawnpointList[Handler.rnd.Next(spawnpointList.Length)];
@@ -103,7 +102,6 @@ namespace UnsafeCallouts.Callouts
                     Pursuit = Functions.CreatePursuit();
                     Functions.AddPedToPursuit(Pursuit, Suspect);
                     Functions.SetPursuitIsActiveForPlayer(Pursuit, true);
-                    pursuitCreated = true;
                     Functions.PlayScannerAudioUsingPosition(Scanner.PlayAudio(Scanner.Crime.ResistingArrest), Game.LocalPlayer.Character.Position);
                 }
                 else
@@ -112,29 +110,7 @@ namespace UnsafeCallouts.Callouts
                     Game.DisplayHelp("Deal with the ~y~situation ~s~as you see fit.");
                 }
             }
-            if (Suspect.IsCuffed)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectArrested));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (Suspect.IsDead)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectWasted));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (pursuitCreated && !Functions.IsPursuitStillRunning(Pursuit) || Game.IsKeyDown(Handler.EndCalloutKey))
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (Game.LocalPlayer.Character.IsDead)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
-                End();
-            }
+            CalloutEnding.EndAtCode4(this, Suspect, Pursuit);
         }
         /// <summary>
         /// The officer and his car are handed back to the game together with the suspect.
@@ -142,7 +118,7 @@ namespace UnsafeCallouts.Callouts
         public override void End()
         {
             base.End();
-            if (pursuitCreated && Functions.IsPursuitStillRunning(Pursuit)) { Functions.ForceEndPursuit(Pursuit); }
+            if (Pursuit != null && Functions.IsPursuitStillRunning(Pursuit)) { Functions.ForceEndPursuit(Pursuit); }
             if (Suspect.Exists()) { Suspect.Dismiss(); }
             if (Officer.Exists()) { Officer.Dismiss(); }
             if (PoliceVehicle.Exists()) { PoliceVehicle.Dismiss(); }

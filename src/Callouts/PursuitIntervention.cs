@@ -77,29 +77,7 @@ namespace UnsafeCallouts.Callouts
         public override void Process()
         {
             base.Process();
-            if (Suspect.IsCuffed)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectArrested));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (Suspect.IsDead)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectWasted));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (!Functions.IsPursuitStillRunning(Pursuit) || Game.IsKeyDown(Handler.EndCalloutKey))
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
-                Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
-                End();
-            }
-            else if (Game.LocalPlayer.Character.IsDead)
-            {
-                Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
-                End();
-            }
+            CalloutEnding.EndAtCode4(this, Suspect, Pursuit);
         }
         /// <summary>
         /// The police unit is handed back to the game together with the suspect.

@@ -170,9 +170,12 @@ namespace Rage
                 + (Inventory.Weapons.Count > 0 ? ", weapons: " + string.Join(" ", Inventory.Weapons) : "");
         }
 
+        /// <summary>
+        /// Setting the position takes the ped out of its vehicle, and it stands where the vehicle is.
+        /// </summary>
         internal void LeaveVehicle()
         {
-            Position = Position;
+            Position = vehicle != null ? vehicle.Position : Position;
         }
     }
 
