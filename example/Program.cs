@@ -192,6 +192,8 @@ namespace UnsafeCallouts.Example
             if (callout.HasEnded)
             {
                 Say(callout.GetType().Name + " has ended");
+                // A traffic stop the player made during the callout is over with it.
+                Functions.PlayerIsPerformingPullover = false;
                 callout = null;
             }
         }

@@ -167,7 +167,8 @@ namespace Rage
         {
             return "ped " + Model + " at " + Position + (IsDead ? ", dead" : "") + (IsCuffed ? ", cuffed" : "")
                 + (vehicle != null ? ", in vehicle #" + vehicle.Handle : ", on foot") + ", " + Activity
-                + (Inventory.Weapons.Count > 0 ? ", weapons: " + string.Join(" ", Inventory.Weapons) : "");
+                + (Inventory.Weapons.Count > 0 ? ", weapons: " + string.Join(" ", Inventory.Weapons) : "")
+                + string.Concat(World.Entities.OfType<Blip>().Where(blip => blip.Entity == this).Select(blip => ", blip #" + blip.Handle));
         }
 
         /// <summary>
@@ -313,6 +314,8 @@ namespace Rage
         }
 
         public uint Handle { get; }
+
+        internal Entity Entity => entity;
 
         public Vector3 Position => entity != null ? entity.Position : position;
 
