@@ -1,6 +1,7 @@
 using System.Linq;
 using Rage;
 using Xunit;
+using static System.FormattableString;
 
 namespace UnsafeCallouts.Tests
 {
@@ -47,7 +48,7 @@ namespace UnsafeCallouts.Tests
             output += Play.Run("goto " + caller, "tick", "key Y", "key Y", "key Y", "key Y", "key Y", "tick");
             uint car = Newest<Vehicle>();
             Vector3 at = World.Entities.OfType<Vehicle>().Last().Position;
-            output += Play.Run(FormattableString($"move {car} {at.X + 200f} {at.Y} {at.Z}"), "tick", "goto " + car, "tick", "pullover", "tick");
+            output += Play.Run(Invariant($"move {car} {at.X + 200f} {at.Y} {at.Z}"), "tick", "goto " + car, "tick", "pullover", "tick");
             output += Play.Run("cuff " + Newest<Ped>(ped => !ped.IsOnFoot), "tick");
 
             Play.InOrder(output, "HOMICIDE", "Respond ~r~code 3.", "Take a statement from the caller.", "can you tell me what happened?", "The license plate is:",
@@ -101,7 +102,7 @@ namespace UnsafeCallouts.Tests
         {
             string output = Play.StartAndAccept("ANPR_DrugDealerCar", -1034.2f, -1605.9f, 4.9f, 0, 1);
             uint car = Newest<Vehicle>();
-            output += Play.Run(FormattableString($"move {car} -1034.2 -1405 4.9"), "tick", "goto " + car, "tick", "pullover", "tick");
+            output += Play.Run(Invariant($"move {car} -1034.2 -1405 4.9"), "tick", "goto " + car, "tick", "pullover", "tick");
             output += Play.Run("cuff " + Newest<Ped>(ped => !ped.IsOnFoot), "tick");
 
             Play.InOrder(output, "CRIME_PERSON_TRANSPORTING_NARCOTICS_01", "priority CODE 2", "under drugs influence: True", "search items of", "cocaine",
@@ -148,11 +149,6 @@ namespace UnsafeCallouts.Tests
             Assert.Equal("fighting #" + officer, World.Entities.OfType<Ped>().Last().Activity);
             Play.InOrder(output, "CRIME_SUSPECT_THREATENING_AN_OFFICER_WITH_A_FIREARM", "priority CODE 99", "CRIME_ASSAULT_PEACE_OFFICER", "WE_ARE_CODE_4",
                 "Person Threatening An Officer With A Firearm callout has been cleaned up.");
-        }
-
-        private static string FormattableString(System.FormattableString text)
-        {
-            return System.FormattableString.Invariant(text);
         }
     }
 }

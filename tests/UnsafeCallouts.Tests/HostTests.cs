@@ -32,6 +32,7 @@ namespace UnsafeCallouts.Tests
         [Fact]
         public void GoingOnDutyWithoutCompanionsWarnsOnScreenForTwo()
         {
+            // The host loads the plugins first, so the companions are there to take out.
             Play.Run("duty off");
             var companions = Functions.UserPlugins.Where(plugin => plugin.GetName().Name != "UnsafeCallouts").ToList();
             Functions.UserPlugins.RemoveAll(companions.Contains);
