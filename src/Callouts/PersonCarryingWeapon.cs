@@ -115,7 +115,7 @@ namespace UnsafeCallouts.Callouts
                             Pursuit = Functions.CreatePursuit();
                             Functions.AddPedToPursuit(Pursuit, Suspect);
                             Functions.SetPursuitIsActiveForPlayer(Pursuit, true);
-                                    Functions.PlayScannerAudioUsingPosition(Scanner.PlayAudio(Scanner.Crime.ResistingArrest), Game.LocalPlayer.Character.Position);
+                            Functions.PlayScannerAudioUsingPosition(Scanner.PlayAudio(Scanner.Crime.ResistingArrest), Game.LocalPlayer.Character.Position);
                         }
                         else
                         {

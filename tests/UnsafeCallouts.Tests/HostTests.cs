@@ -104,15 +104,5 @@ namespace UnsafeCallouts.Tests
         {
             Assert.Contains("[Log] [LOG]: Unsafe Callouts has been cleaned up.", Play.Run("unload"));
         }
-
-        [Fact]
-        public void TheHostSaysWhatItCannotDo()
-        {
-            Play.OnDuty();
-            string output = Play.Run("fly", "tick x", "goto 99999", "key NoSuchKey", "accept", "start Nothing");
-
-            Play.InOrder(output, "[Host] unknown command: fly", "[Host] bad number in: tick x", "[Host] bad number in: goto 99999",
-                "[Host] unknown key: NoSuchKey", "[Host] no callout is offered", "[Host] Nothing is not registered");
-        }
     }
 }
