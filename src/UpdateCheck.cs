@@ -52,6 +52,10 @@ namespace UnsafeCallouts
             {
                 Game.LogTrivial($"[Unsafe Callouts] ERROR: A non-WebException occurred while downloading the string from endpoint {endpoint}\nError: {e}");
             }
+            finally
+            {
+                wc.Dispose();
+            }
 
             if (Version.TryParse(reply, out retrievedVersion))
             {

@@ -59,7 +59,7 @@ namespace UnsafeCallouts.Callouts
             }
 
             // The player is placed in the bouncer's group, so the suspect, who hates that group,
-            // treats the player as a target too.
+            // treats the player as a target too. End puts him back in the player group.
             Game.LocalPlayer.Character.RelationshipGroup = "ENEMY";
 
             Suspect = new Ped(Spawnpoint.Around(0f, 2f))
@@ -256,14 +256,14 @@ namespace UnsafeCallouts.Callouts
                 bouncerDead = true;
                 Functions.SetPursuitDisableAIForPed(Suspect, false);
             }
-            // These checks are separate ifs, so more than one may call End in the same tick.
+            // Only the first of these checks that holds ends the callout, so End runs once a tick.
             if (Suspect.IsCuffed)
             {
                 Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectArrested));
                 Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
                 End();
             }
-            if (Suspect.IsDead)
+            else if (Suspect.IsDead)
             {
                 Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectWasted));
                 Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
@@ -272,13 +272,13 @@ namespace UnsafeCallouts.Callouts
 
             // && binds tighter than ||, so the end key ends the callout at any time, and a
             // finished pursuit ends it only once one was created.
-            if (pursuitCreated && !Functions.IsPursuitStillRunning(Pursuit) || Game.IsKeyDown(Handler.EndCalloutKey))
+            else if (pursuitCreated && !Functions.IsPursuitStillRunning(Pursuit) || Game.IsKeyDown(Handler.EndCalloutKey))
             {
                 Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
                 Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
                 End();
             }
-            if (Game.LocalPlayer.Character.IsDead)
+            else if (Game.LocalPlayer.Character.IsDead)
             {
                 Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
                 End();
@@ -287,6 +287,7 @@ namespace UnsafeCallouts.Callouts
         public override void End()
         {
             base.End();
+            Game.LocalPlayer.Character.RelationshipGroup = "PLAYER";
             // Each handle is checked for existence first, since a ped or blip may already be gone,
             // and dismissed peds are handed back to the game instead of being deleted.
             if (Suspect.Exists())

@@ -290,7 +290,7 @@ namespace UnsafeCallouts.Callouts
             }
             // The callout also ends when the suspect dies, whether or not a pursuit is still
             // running.
-            if ((Game.IsKeyDown(Handler.EndCalloutKey) || Suspect.IsDead) || Game.LocalPlayer.Character.IsDead)
+            else if ((Game.IsKeyDown(Handler.EndCalloutKey) || Suspect.IsDead) || Game.LocalPlayer.Character.IsDead)
             {
                 Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
                 Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");

@@ -192,8 +192,9 @@ namespace UnsafeCallouts.Callouts
 						break;
 					case 4:
 						// Runs on its own fiber so the fades and waits don't stall Process. The
-						// caller is deleted while the screen is black, which makes Female.Exists()
-						// false and stops this dialog from running again.
+						// counter moves past the last line first, so a press during the fades
+						// starts no second fiber; the caller is deleted while the screen is black.
+						femaleCounter++;
 						GameFiber.StartNew(() =>
 						{
 							Game.DisplaySubtitle("~b~Player: ~s~Thank you ma'am, please stay in the house for now.");
@@ -214,7 +215,6 @@ namespace UnsafeCallouts.Callouts
 							// The hint is shown only after the fade-in finishes, so the player
 							// cannot request credentials while the screen is dark.
 							Game.DisplayHelp($"Press ~b~{Handler.InteractKey.ToString()} ~s~to receive ~o~suspect's~s~ credentials from ~b~dispatch.");
-							femaleCounter++;
 
 							// Increment to state that says that the player can receive suspect's credentials
 							state = States.CanReceiveCredentials;
@@ -533,19 +533,19 @@ namespace UnsafeCallouts.Callouts
 				Game.DisplayNotification($"~b~Dispatch: ~s~Scene is ~g~code 4.");
 				End();
 			}
-			if (Suspect.IsDead)
+			else if (Suspect.IsDead)
 			{
 				Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectWasted));
 				Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
 				End();
 			}
-			if (Suspect.IsCuffed)
+			else if (Suspect.IsCuffed)
 			{
 				Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.SuspectArrested));
 				Game.DisplayNotification("~b~Dispatch: ~s~Scene is ~g~code 4.");
 				End();
 			}
-			if (Rage.Game.LocalPlayer.Character.IsDead)
+			else if (Rage.Game.LocalPlayer.Character.IsDead)
 			{
 				Functions.PlayScannerAudio(Scanner.Code4(Scanner.Code4Type.Code4));
 				End();

@@ -1,5 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Rage;
+using UnsafeCallouts.Callouts;
 using Xunit;
 using static System.FormattableString;
 
@@ -38,6 +42,7 @@ namespace UnsafeCallouts.Tests
                 "[Help] Deal with the ~y~situation", "[Help] No further speech.", "SUSPECT_", "Scene is ~g~code 4.", "Nightclub Disagreement callout has been cleaned up.",
                 "[Host] Disagreement has ended");
             Assert.Equal(1, output.Split('\n').Count(line => line.Contains("No further speech.")));
+            Assert.Equal("PLAYER", Game.LocalPlayer.Character.RelationshipGroup.Name);
         }
 
         [Fact]
@@ -71,6 +76,34 @@ namespace UnsafeCallouts.Tests
         }
 
         [Fact]
+        public void ViolationOfProtectiveOrderCallerFadesOnceWhenPressedAgainDuringTheFade()
+        {
+            // LSPDFR ticks the callout while the fade's fiber waits, so a second press comes
+            // before the fiber has run.
+            Play.OnDuty();
+            Handler.rnd = new ScriptedRandom(new[] { 0, 0, 0, 0 });
+            Vector3 caller = new Vector3(-13.35544f, -1442.585f, 31.09977f);
+            Game.LocalPlayer.Character.Position = new Vector3(caller.X, caller.Y + 500f, caller.Z);
+            var callout = new ViolationOfProtectiveOrder();
+            var output = new StringWriter();
+            Console.SetOut(output);
+            callout.OnBeforeCalloutDisplayed();
+            callout.OnCalloutAccepted();
+            Game.LocalPlayer.Character.Position = new Vector3(caller.X + 1f, caller.Y, caller.Z);
+            Game.KeyDown = Handler.InteractKey;
+            for (int press = 0; press < 6; press++)
+            {
+                callout.Process();
+            }
+            Game.KeyDown = Keys.None;
+            GameFiber.RunFibers();
+            callout.End();
+            Console.SetOut(new StringWriter());
+
+            Assert.Equal(1, output.ToString().Split('\n').Count(line => line.Contains("faded out")));
+        }
+
+        [Fact]
         public void ViolationOfProtectiveOrderInACarCanFleeOnceOut()
         {
             string output = Play.StartAndAccept("ViolationOfProtectiveOrder", -13.35544f, -1442.585f, 31.09977f, 0, 0, 1, 9, 0, 0, 0, 0, 0, 0, 0, 9, 3);
@@ -80,7 +113,7 @@ namespace UnsafeCallouts.Tests
             output += Play.Run("key Y", "key Y", "key Y", "key Y", "key Y", "key Y", "cuff " + suspect, "tick");
 
             Play.InOrder(output, "WANTED", "Just sitting in a car", "You have an active ~r~warrant", "Okay sir, I don't want any troubles..", "pursuit",
-                "Scene is ~g~code 4.", "SUSPECT_");
+                "Scene is ~g~code 4.", "Possible Violation Of Protective Order callout has been cleaned up.");
             Assert.True(World.Entities.OfType<Ped>().Last(ped => ped.Model.Name == "a_m_y_epsilon_02").IsOnFoot);
         }
 
