@@ -43,7 +43,7 @@ namespace UnsafeCallouts
         /// Matches the exact assembly name among the user plugins LSPDFR reports, with a
         /// case-sensitive comparison, so a plugin whose assembly is renamed counts as not loaded.
         /// </summary>
-        private static Func<string, bool> IsLoaded = plugNAme => Functions.GetAllUserPlugins().Any(assembly => assembly.GetName().Name.Equals(plugNAme));
+        private static Func<string, bool> IsLoaded = pluginName => Functions.GetAllUserPlugins().Any(assembly => assembly.GetName().Name.Equals(pluginName));
         /// <summary>
         /// Runs each time the player goes on duty. The plugin flags are set first so the summary
         /// logged below reflects them, and settings are loaded before callouts are registered

@@ -123,9 +123,9 @@ namespace UnsafeCallouts.Callouts
 
                 // Next(25) gives 0 to 24: 8 of 25 values (0 to 7) lead to a melee scuffle, 5 (8 to
                 // 12) to a shooting, and the other 12 to a talk with the officer.
-                int unluckyOne = Handler.rnd.Next(25);
+                int situation = Handler.rnd.Next(25);
 
-                if (unluckyOne <= 7)
+                if (situation <= 7)
                 {
                     // Permanent events are unblocked only in the fight paths so the peds react to
                     // the violence on their own.
@@ -133,9 +133,9 @@ namespace UnsafeCallouts.Callouts
                     Bouncer.BlockPermanentEvents = false;
 
                     // Next(3) gives 0, 1 or 2, so a fistfight is twice as likely as a knife.
-                    int randomThing = Handler.rnd.Next(3);
+                    int fightType = Handler.rnd.Next(3);
 
-                    if (randomThing <= 1)
+                    if (fightType <= 1)
                     {
                         // Suspect starts a fistfight with the bouncer.
                         Pursuit = Functions.CreatePursuit();
@@ -171,7 +171,7 @@ namespace UnsafeCallouts.Callouts
                         Functions.PlayScannerAudioUsingPosition(Scanner.PlayAudio(Scanner.Crime.AssaultWithADeadlyWeapon), Game.LocalPlayer.Character.Position);
                     }
                 }
-                else if (unluckyOne <= 12)
+                else if (situation <= 12)
                 {
                     Suspect.BlockPermanentEvents = false;
                     Bouncer.BlockPermanentEvents = false;
