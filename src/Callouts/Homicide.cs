@@ -129,8 +129,7 @@ namespace UnsafeCallouts.Callouts
             Suspect.Inventory.GiveNewWeapon("WEAPON_KNIFE", -1, false);
             // The suspect's search text is extended through dynamic metadata, so a pat-down lists
             // the pistol and knife given above.
-            dynamic searchPed = Suspect.Metadata;
-            searchPed.searchPed += ", ~r~a pistol, a knife~s~";
+            Suspect.Metadata.searchPed += ", ~r~a pistol, a knife~s~";
             return base.OnCalloutAccepted();
         }
         public override void Process()
@@ -211,7 +210,7 @@ namespace UnsafeCallouts.Callouts
                 if (CallerBlip.Exists()) CallerBlip.Delete();
                 // Seat -1 is the driver seat, so the suspect drives the car that spawned 550 to
                 // 800 m from the scene.
-                Suspect.WarpIntoVehicle(SuspectVehicle, - 1);
+                Suspect.WarpIntoVehicle(SuspectVehicle, -1);
                 Suspect.Tasks.CruiseWithVehicle(20f, VehicleDrivingFlags.FollowTraffic);
                 ANPRPosition = Suspect.Position;
                 ANPRBlip = new Blip(ANPRPosition)
@@ -273,9 +272,11 @@ namespace UnsafeCallouts.Callouts
                 // Next(5) gives 0 to 4, so values 0, 1 and 2 (3 in 5) lead to a fight and 3 or 4
                 // (2 in 5) lead to fleeing.
                 int situations = Handler.rnd.Next(5);
-                if (situations < 3)                {
+                if (situations < 3)
+                {
                     SituationFight();
-                }                else
+                }
+                else
                 {
                     SituationFlee();
                 }
@@ -326,9 +327,7 @@ namespace UnsafeCallouts.Callouts
             // The suspect blip is deleted because the pursuit handles tracking the suspect from
             // here on.
             SuspectBlip.Delete();
-            dynamic TaskShoot;
-            TaskShoot = NativeFunction.Natives;
-            TaskShoot.TASK_VEHICLE_SHOOT_AT_PED(Suspect, Game.LocalPlayer.Character, 5f);
+            NativeFunction.Natives.TASK_VEHICLE_SHOOT_AT_PED(Suspect, Game.LocalPlayer.Character, 5f);
             Functions.PlayScannerAudioUsingPosition(Scanner.PlayAudio(Scanner.Crime.ShotsFired_Officer), Game.LocalPlayer.Character.Position);
         }
         private void SituationFlee()
